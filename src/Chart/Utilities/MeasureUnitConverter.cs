@@ -83,6 +83,7 @@ public class MeasureUnitConverter
     m_fDpiY = g.DpiY;
     InitMatrixX();
     InitMatrixY();
+    m_bInitialized = true;
   }
 
   public void InitFromRenderSurfaceDescriptor(RenderSurfaceDescriptor desc)
@@ -91,6 +92,7 @@ public class MeasureUnitConverter
     m_fDpiY = desc.DpiY;
     InitMatrixX();
     InitMatrixY();
+    m_bInitialized = true;
   }
 
   /// <summary>
