@@ -328,7 +328,7 @@ namespace Xceed.Compression.CompressionEngine.Managed
     /// <summary>
     /// Callers must test avail_in first. This advances the read index and both counters.
     /// </summary>
-    private static byte NEXTBYTE(z_stream_s z)
+    internal static byte NEXTBYTE(z_stream_s z)
     {
       z.avail_in--;
       z.total_in++;
