@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace Xceed.Chart.Utilities
@@ -8,7 +7,6 @@ namespace Xceed.Chart.Utilities
   /// Base of the editor controls that ObjectForm hosts. Derived controls fill themselves from the
   /// edited object and write their values back; the base does nothing.
   /// </summary>
-  [ToolboxItem(false)]
   public class UserControlBase : UserControl
   {
     public virtual void UpdateFromObject( object obj )
