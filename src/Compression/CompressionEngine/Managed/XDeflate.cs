@@ -293,7 +293,7 @@ namespace Xceed.Compression.CompressionEngine.Managed
         s.strstart += s.lookahead;
         s.lookahead = 0;
 
-        // Emit a stored block if pending_buf will be full:
+        // Emit a stored block once it reaches the largest length a stored block can hold:
         int max_start = s.block_start + max_block_size;
         if( s.strstart >= max_start )
         {
