@@ -41,7 +41,7 @@ namespace Xceed.Chart.Utilities
 
     public override void ToTreeNode( System.Windows.Forms.TreeNode parent, HistoryOperationContext context )
     {
-      System.Windows.Forms.TreeNode n = new System.Windows.Forms.TreeNode( History.s_sFieldChangeField + m_FieldName + History.s_sValue + m_FieldValue.ToString() );
+      System.Windows.Forms.TreeNode n = new System.Windows.Forms.TreeNode( History.s_sFieldChangeField + m_FieldName + History.s_sValue + m_FieldValue );
       context.UpdateNode( n );
       parent.Nodes.Add( n );
     }

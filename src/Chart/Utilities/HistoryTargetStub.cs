@@ -40,7 +40,7 @@ public class HistoryTargetStub
   /// </summary>
   public virtual bool UpdateField(object oldValue, object newValue, String fieldName, FieldCategory fieldCategory)
   {
-    if (oldValue == newValue)
+    if (object.Equals(oldValue, newValue))
       return false;
 
     //record operations

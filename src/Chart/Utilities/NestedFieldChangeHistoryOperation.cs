@@ -26,7 +26,7 @@ internal class NestedFieldChangeHistoryOperation : HistoryOperation
 
   public override void ToTreeNode(TreeNode parent, HistoryOperationContext context)
   {
-    TreeNode node = new TreeNode(History.s_sNestedField + m_FieldName + History.s_sValue + m_FieldValue.ToString() );
+    TreeNode node = new TreeNode(History.s_sNestedField + m_FieldName + History.s_sValue + m_FieldValue );
     context.UpdateNode(node);
     parent.Nodes.Add(node);
   }

@@ -42,7 +42,7 @@ public class NestedObjectHistoryStub
   /// </summary>
   public virtual bool UpdateField(object oldValue, object newValue, String fieldName)
   {
-    if (oldValue == newValue)
+    if (object.Equals(oldValue, newValue))
       return false;
 
     //record operations

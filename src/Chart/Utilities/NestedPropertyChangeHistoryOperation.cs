@@ -16,7 +16,7 @@ internal class NestedPropertyChangeHistoryOperation: NestedFieldChangeHistoryOpe
 
   public override void ToTreeNode(TreeNode parent,  HistoryOperationContext context)
   {
-    TreeNode node = new TreeNode(History.s_sNestedProperty + History.s_sField + m_FieldName + History.s_sValue + m_FieldValue.ToString());
+    TreeNode node = new TreeNode(History.s_sNestedProperty + History.s_sField + m_FieldName + History.s_sValue + m_FieldValue);
     context.UpdateNode(node);
     parent.Nodes.Add(node);
   }

@@ -17,7 +17,7 @@ namespace Xceed.Chart.Utilities
 
     public override void ToTreeNode( TreeNode parent, HistoryOperationContext context )
     {
-      TreeNode node = new TreeNode( History.s_sPropertyField + m_FieldName + History.s_sValue + m_FieldValue.ToString() + History.s_sCategory + m_Category.ToString() );
+      TreeNode node = new TreeNode( History.s_sPropertyField + m_FieldName + History.s_sValue + m_FieldValue + History.s_sCategory + m_Category.ToString() );
       context.UpdateNode( node );
       parent.Nodes.Add( node );
     }
