@@ -54,9 +54,8 @@ internal class NestedFieldChangeHistoryOperation : HistoryOperation
 
   internal virtual void Execute(HistoryOperationContext context)
   {
-    Guid id = m_ID;
     // The target is looked up by type and id each time; no reference to it is held.
-    IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, id); 
+    IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, m_ID); 
 
     Object nestedTarget = ReflectorReplicator.GetNestedObject(target, m_NestedObjectPath);
 

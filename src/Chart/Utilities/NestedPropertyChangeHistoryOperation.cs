@@ -34,8 +34,7 @@ internal class NestedPropertyChangeHistoryOperation: NestedFieldChangeHistoryOpe
   {
     if (context.m_bUpdateTarget)
     {
-      Guid id = m_ID;
-      IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, id);
+      IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, m_ID);
       target.OnBeforeHistoryFieldChange(m_FieldName, m_NestedObjectPath, FieldCategory.Nested);
     }
 
@@ -45,8 +44,7 @@ internal class NestedPropertyChangeHistoryOperation: NestedFieldChangeHistoryOpe
 
     if (context.m_bUpdateTarget)
     {
-      Guid id = m_ID;
-      IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, id);
+      IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, m_ID);
       target.OnAfterHistoryFieldChange(m_FieldName, m_NestedObjectPath, FieldCategory.Nested);
     }
   }

@@ -49,8 +49,7 @@ internal class NestedStateChangeHistoryOperation: HistoryOperation
 
   internal void Execute(HistoryOperationContext context)
   {
-    Guid id = m_ID;
-    IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, id); 
+    IHistoryTarget target = context.m_objectPool.ResolveHistoryTarget(m_Type, m_ID); 
 
     // The state is restored whether or not the context asks for notifications.
     if (context.m_bUpdateTarget)
