@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Xceed.Chart.Utilities
 {
 /// <summary>
-/// HistoryFieldChangeOperation.
+/// NestedFieldChangeHistoryOperation.
 /// </summary>
 internal class NestedFieldChangeHistoryOperation : HistoryOperation
 {

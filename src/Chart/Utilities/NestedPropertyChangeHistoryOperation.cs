@@ -5,7 +5,7 @@ namespace Xceed.Chart.Utilities
 {
 
 /// <summary>
-/// HistoryPropertyChangeOperation.
+/// NestedPropertyChangeHistoryOperation.
 /// </summary>
 internal class NestedPropertyChangeHistoryOperation: NestedFieldChangeHistoryOperation
 {

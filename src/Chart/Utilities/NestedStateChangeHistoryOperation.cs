@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace Xceed.Chart.Utilities
 {
 /// <summary>
-/// HistoryStateChangeOperation.
+/// NestedStateChangeHistoryOperation.
 /// </summary>
 internal class NestedStateChangeHistoryOperation: HistoryOperation
 {
