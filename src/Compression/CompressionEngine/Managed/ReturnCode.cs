@@ -1,8 +1,8 @@
 namespace Xceed.Compression.CompressionEngine.Managed
 {
   /// <summary>
-  /// Return codes of the engine. XInflate casts 0 and -5 between FlushValue and ReturnCode, so the
-  /// numbers are fixed.
+  /// Return codes of the engine. XInflate keeps Z_OK and Z_BUF_ERROR in a FlushValue and casts
+  /// them back, so the numbers are fixed.
   /// </summary>
   internal enum ReturnCode
   {

@@ -129,9 +129,9 @@ namespace Xceed.Compression.CompressionEngine.Managed
       }
 
       state = ((internal_state)z.state);
-      // From here on, f is the code a state returns after consuming input: -5 for Z_FINISH,
-      // otherwise 0.
-      f = ((FlushValue)((f == FlushValue.Z_FINISH) ? (-5) : 0));
+      // From here on, f is the code a state returns after consuming input: Z_BUF_ERROR for
+      // Z_FINISH, otherwise Z_OK.
+      f = ((FlushValue)((f == FlushValue.Z_FINISH) ? ReturnCode.Z_BUF_ERROR : ReturnCode.Z_OK));
 
       // r starts as Z_BUF_ERROR, so a call that finds no input returns that code.
       ReturnCode r = ReturnCode.Z_BUF_ERROR;
@@ -157,7 +157,7 @@ namespace Xceed.Compression.CompressionEngine.Managed
               break;
             }
 
-            ((internal_state)z.state).compMethod = compMethod;
+            state.compMethod = compMethod;
 
             // For example, a first byte of 0x78 asks for 7 + 8 = 15 bits. It is rejected if the
             // stream was initialised with a smaller window.
@@ -249,8 +249,8 @@ namespace Xceed.Compression.CompressionEngine.Managed
               break;
             }
 
-            // A zero result from the blocks is replaced by f.
-            if ((int)r == 0)
+            // A Z_OK result from the blocks is replaced by f.
+            if (r == ReturnCode.Z_OK)
               r = (ReturnCode)f;
 
             if (r != ReturnCode.Z_STREAM_END)
